@@ -12,6 +12,14 @@ namespace Beldevo.Year_2020_Rep.DataTransService
             : base(cad)
         { }
 
+        /// <summary>
+        /// 添加本地区及下级地区已存的分析报告附件
+        /// </summary>
+        public override bool AddFile()
+        {
+            AddFile(null, DQDM);
+            return true;
+        }
 
         /// <summary>
         /// Writes each region's stored report attachment into the zip temp folder. The file is

@@ -168,7 +168,7 @@ namespace Beldevo.Year_2020_Rep.DataTransService
                 di = zid;
             }
 
-            if (di.CurrentUserType == UserTypeDetailEnum.SchoolUser || di.CurrentUserType == UserTypeDetailEnum.SchoolUserLocalOut)
+            if (di.IsSchoolUser || di.CurrentUserType == UserTypeDetailEnum.SchoolUserLocalOut)
             {
                 return string.Format("{0}_{1}_{2}_{3}_{5}_{4}_" + DateTime.Now.ToString("yyyyMMddHHmm"), di.DQDM, di.XXDM, di.XXMC, di.XXDMVer, UserContext.Instance.CurrentYear, (di.Validate=="0"?"未校验":"已校验") + (di.IsZiChan == "1" ? "_ZC" : ""));
             }
