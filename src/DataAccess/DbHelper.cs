@@ -1,5 +1,7 @@
 using System.Configuration;
 using System.Data;
+using System.Linq;
+using System.Xml.Linq;
 using MySqlConnector;
 
 namespace Beldevo.Year_2020_Rep.DataAccess
@@ -67,6 +69,15 @@ namespace Beldevo.Year_2020_Rep.DataAccess
                 adapter.Fill(dt);
                 return dt;
             }
+        }
+
+        /// <summary>
+        /// 表转为 XML：每行一个 row 元素，每列一个子元素
+        /// </summary>
+        public static XElement ToXElement(DataTable dt, string name)
+        {
+            return new XElement(name, dt.Rows.Cast<DataRow>().Select(row =>
+                new XElement("row", dt.Columns.Cast<DataColumn>().Select(column => new XElement(column.ColumnName, row[column])))));
         }
     }
 }

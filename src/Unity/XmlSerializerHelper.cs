@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Xml.Serialization;
 
 namespace Beldevo.Year_2020_Rep.Unity
@@ -16,7 +17,7 @@ namespace Beldevo.Year_2020_Rep.Unity
 
         public static string ObjectToXml(object obj)
         {
-            using (StringWriter sw = new StringWriter())
+            using (StringWriter sw = new Utf8StringWriter())
             {
                 GetSerializer(obj.GetType(), null).Serialize(sw, obj);
                 return sw.ToString();
@@ -36,6 +37,17 @@ namespace Beldevo.Year_2020_Rep.Unity
             using (FileStream fs = File.Create(file))
             {
                 GetSerializer(obj.GetType(), rootName).Serialize(fs, obj);
+            }
+        }
+
+        /// <summary>
+        /// 声明为 utf-8 的字符串，与写出的文件一致
+        /// </summary>
+        private class Utf8StringWriter : StringWriter
+        {
+            public override Encoding Encoding
+            {
+                get { return Encoding.UTF8; }
             }
         }
     }
