@@ -1,5 +1,5 @@
 -- A small data set for the tests and the README's example; loading it again starts afresh.
--- Province 13 with the cities 1301 and 1302, the province's own units 130000000 and the
+-- Province 13 with the cities 1301 and 1302 and its own units 130000000 (level 3), the
 -- municipality 11; school 1301020001 has a merged school, school 1101050001 has no report data.
 DELETE FROM regioninfo; DELETE FROM regionfeitongji; DELETE FROM schoolinfo;
 DELETE FROM regionclassificationinfo; DELETE FROM schoolclassificationinfo;
@@ -8,7 +8,7 @@ DELETE FROM j5; DELETE FROM fxblastyear; DELETE FROM fxbvalidtip; DELETE FROM fx
 DELETE FROM fxbg; DELETE FROM jblrzt;
 INSERT INTO regioninfo (DQDM, DQMC, levelNum, Ver) VALUES
 ('13', '河北省', 0, 3), ('1301', '石家庄市', 1, 3), ('130102', '长安区', 2, 3), ('1302', '唐山市', 1, 3),
-('130203', '路北区', 2, 3), ('130000000', '省直属', 1, 3), ('11', '北京市', 0, 3), ('1101', '市辖区', 1, 3),
+('130203', '路北区', 2, 3), ('130000000', '省直属', 3, 3), ('11', '北京市', 0, 3), ('1101', '市辖区', 1, 3),
 ('110105', '朝阳区', 2, 3);
 INSERT INTO regionfeitongji (DQDM, DQMC, levelNum, Ver) VALUES ('130199', '高新区', 2, 3);
 INSERT INTO schoolinfo (XXDM, XXMC, DQDM, XXLBDM, ZXXLB, ZXXDM, Ver) VALUES

@@ -2,6 +2,7 @@ using System.IO;
 using Beldevo.Year_2020_Rep.DataAccess;
 using System.Collections.Generic;
 using Beldevo.Year_2020_Rep.DataAccess.Fxbjy;
+using Beldevo.Year_2020_Rep.DataAccess.sjcs;
 using Beldevo.Year_2020_Rep.Model._2015;
 using Beldevo.Year_2020_Rep.Unity;
 using System.Data;
@@ -61,9 +62,25 @@ namespace Beldevo.Year_2020_Rep.DataTransService
             return flage;
         }
 
+        /// <summary>
+        /// Imports only the package's analysis-table validation tips into dBDataName and copies
+        /// them to fxbvalidtiporiginal.
+        /// </summary>
         public void ImportData(string zipName, bool clearData, int userType, string dBDataName)
         {
-           
+            ShowMsg("正在进行解压数据！");
+            string fxbjyFolder = Path.Combine(ArchiveSvc.UnZip(zipName, dBDataName), "ziptemp", "fxbjy");
+            IDALsjcs dalSjcs = DALResolver.Instance.Resolve<IDALsjcs>();
+            dalSjcs.DBDataName = dBDataName;
+            ShowMsg("正在导入分析表校验数据！");
+            if (Directory.Exists(fxbjyFolder))
+            {
+                foreach (string folder in Directory.GetDirectories(fxbjyFolder))
+                {
+                    dalSjcs.ExecuteSqlFile(folder, new List<string> { "fxbvalidtip" });
+                }
+            }
+            dalSjcs.FillFxbvalidtiporiginal(DQDM);
         }
 
         /// <summary>

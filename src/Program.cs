@@ -44,7 +44,7 @@ namespace Beldevo.Year_2020_Rep.DataTransService
         /// <summary>
         /// 单位代码在学校表中是学校账号，否则在地区表中是地区账号
         /// </summary>
-        private static bool SetAccount(string code)
+        internal static bool SetAccount(string code)
         {
             ModelSchoolInfo school = ArchiveHelpser.GetModelSchoolInfo(code);
             ModelRegionInfo region = ArchiveHelpser.GetModelRegionInfo(school != null ? school.DQDM : code);
