@@ -161,9 +161,9 @@ namespace Beldevo.Year_2020_Rep.DataAccess.sjcs
         /// </summary>
         private void Clear(IEnumerable<string> tables, bool isSchoolUser, string xxdm, string dqdm)
         {
+            string where = isSchoolUser ? "dwdm = @dm" : "dqdm LIKE CONCAT(@dm, '%')";
             foreach (string table in tables)
             {
-                string where = isSchoolUser ? "dwdm = @dm" : "dqdm LIKE CONCAT(@dm, '%')";
                 DbHelper.ExecuteNonQuery(string.Format("DELETE FROM {0}.{1} WHERE {2}", DBDataName, table, where), new MySqlParameter("@dm", isSchoolUser ? xxdm : dqdm));
             }
         }
