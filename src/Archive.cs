@@ -479,9 +479,10 @@ namespace Beldevo.Year_2020_Rep.DataTransService
                     if (fxbg.Exists(model.DQDM)) fxbg.Delete(model.DQDM);
                     fxbg.Add(model);
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    LogHelper.GetLogHelper().Writelog(LogType.Error, ex.Message);
+                    throw;
                 }
             }
         }

@@ -85,8 +85,7 @@ namespace Beldevo.Year_2020_Rep.DataTransService
 
 
                 // When ZXXLB is 1, merged schools are exported too, and any region they sit in
-                // that is not yet listed is fetched and added. A null result from that lookup is
-                // still added.
+                // that is not yet listed is fetched and added when found.
                 if (currentSchool.ZXXLB == 1)
                 {
                     var schoolInfoListTemps = schoolDal.SelectAllMergedSchoolDetailByXXDM(currentSchool.XXDM);
@@ -98,7 +97,7 @@ namespace Beldevo.Year_2020_Rep.DataTransService
                         if (regionInfoTemps == null || regionInfoTemps.Count()==0)
                         {
                             var reg= regionDal.Select(item.DQDM);
-                            AllRegion.Add(reg);
+                            if (reg != null) AllRegion.Add(reg);
                         }
                     }
                 }

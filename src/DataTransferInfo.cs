@@ -132,7 +132,7 @@ namespace Beldevo.Year_2020_Rep.DataTransService
             {
                 DQDM = UserContext.Instance.Account.DQDM;
                 DQMC = UserContext.Instance.Account.DQMC;
-                if (IsSchoolUser)
+                if (UserContext.Instance.Account.Type == UserTypeEnum.SchoolUser)
                 {
                     if (UserContext.Instance.AccountSchoolInfo == null)
                     {

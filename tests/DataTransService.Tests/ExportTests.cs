@@ -3,6 +3,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using Beldevo.Year_2020_Rep.Configuration;
+using Beldevo.Year_2020_Rep.DataAccess;
 using Beldevo.Year_2020_Rep.DataTransService;
 using Xunit;
 
@@ -34,6 +35,20 @@ namespace DataTransService.Tests
             Assert.Contains("ziptemp1/FeiTongJi/regioninfo.xml", code.Keys);
             Assert.Contains(entries.Keys, e => e.StartsWith("ziptemp/DWDM_130102_长安区_长安区_1301020001_长安一中_V5_2020"));
             Assert.False(Directory.Exists(Archive.ZipTempFolder));
+            UserContext.Instance.AccountSchoolInfo = null;
+            Assert.Equal("1301020001", new DataTransferInfo().XXDM);
+        }
+
+        [Fact]
+        public void MergedSchoolsInARegionThatIsNotListedStillExport()
+        {
+            TestData.Reset("1301020001");
+            DbHelper.ExecuteNonQuery("INSERT INTO schoolinfo (XXDM, XXMC, DQDM, XXLBDM, ZXXLB, ZXXDM, Ver) VALUES ('1302990001', 'a', '130299', '311', 0, '1301020001', 5), ('1302990002', 'b', '130299', '311', 0, '1301020001', 5)");
+
+            string zip = TestData.Export("1301020001");
+
+            var code = TestData.Entries(zip, TestData.Entries(zip).Keys.Single(e => e.StartsWith("ziptemp/DQDM_")), "ZIP_PASSWORD_PLACEHOLDER");
+            Assert.Contains("<XXDM>1302990002</XXDM>", code["ziptemp1/schoolinfo0.xml"]);
         }
 
         [Fact]
