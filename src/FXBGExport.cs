@@ -41,10 +41,10 @@ namespace Beldevo.Year_2020_Rep.DataTransService
                 {
                     var file = fxbgDal.GetModel(info.DQDM);
 
-                    // LastIndexOf returns -1 for a name with no dot, and Insert then throws.
+                    // A name with no dot gets _FXBG at its end.
                     string tempPath = Path.Combine(Archive.ZipTempFolder, string.Format("{0}_{1}", info.DQDM,
                                                                                file.FileName.Insert(
-                                                                                   file.FileName.LastIndexOf(@"."),
+                                                                                   file.FileName.LastIndexOf(@".") < 0 ? file.FileName.Length : file.FileName.LastIndexOf(@"."),
                                                                                    FileParten)));
                     using (FileStream fs = new FileStream(tempPath, FileMode.Create))
                     {
@@ -58,7 +58,7 @@ namespace Beldevo.Year_2020_Rep.DataTransService
             //拷贝文件
             string code_path = Archive.ZipTempFolder;
             string fileName = Path.GetFileName(fileFullPath);
-            string fileName_New =DQDM+"_"+ fileName.Insert(fileName.LastIndexOf(@"."), FileParten);
+            string fileName_New =DQDM+"_"+ fileName.Insert(fileName.LastIndexOf(@".") < 0 ? fileName.Length : fileName.LastIndexOf(@"."), FileParten);
             string old_path = Path.Combine(code_path, fileName_New);
             // File.Copy throws if a file with this name is already in the temp folder.
             File.Copy(fileFullPath, old_path);

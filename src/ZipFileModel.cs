@@ -107,7 +107,7 @@ namespace Beldevo.Year_2020_Rep.DataTransService
             else
             {
                 long zipDqVer = -1;
-                long.TryParse(zipModel.DQDMVer, out zipDqVer);
+                if (!long.TryParse(zipModel.DQDMVer, out zipDqVer)) zipDqVer = -1;
                 if (zipDqVer == -1)
                     temp_err = "接收文件中找不到地区代码版本";
                 else if (zipDqVer > modelRegion.Ver)
@@ -143,7 +143,7 @@ namespace Beldevo.Year_2020_Rep.DataTransService
             else
             {
                 long zipDqVer = -1;
-                long.TryParse(zipModel.XXDMVer, out zipDqVer);
+                if (!long.TryParse(zipModel.XXDMVer, out zipDqVer)) zipDqVer = -1;
                 if (zipDqVer == -1)
                     temp_err = "接收文件中找不到该学校代码版本";
                 else if (zipDqVer > modelSchool.Ver)
@@ -212,9 +212,9 @@ namespace Beldevo.Year_2020_Rep.DataTransService
                     return di;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                LogHelper.GetLogHelper().Writelog(LogType.Error, ex.Message);
             }
             return null;
         }
