@@ -252,8 +252,8 @@ namespace Beldevo.Year_2020_Rep.DataTransService
 
                 if (value != null && value != DBNull.Value)
                 {
-                    string dateType = item.Columns[i].DataType.ToString();
-                    switch (dateType)
+                    string dataType = item.Columns[i].DataType.ToString();
+                    switch (dataType)
                     {
                         case "System.Int16":
                         case "System.Int32":
@@ -441,11 +441,9 @@ namespace Beldevo.Year_2020_Rep.DataTransService
             //2.将其解压到temp目录下
             string dir = _ZipTempFolder;
             ArchiveHelpser.ClearFolder(dir, true);
-            string key = EncryptModel.key;
-            if (ZipHelper.UnZip(zipTemplate, dir, key))
+            if (ZipHelper.UnZip(zipTemplate, dir, EncryptModel.key))
             {
-                string pattert = "*.*";
-                var files = Directory.GetFiles(dir, pattert, SearchOption.AllDirectories);
+                var files = Directory.GetFiles(dir, "*.*", SearchOption.AllDirectories);
 
                 MoveFXBG(files, dBDataName);
             }
@@ -466,13 +464,13 @@ namespace Beldevo.Year_2020_Rep.DataTransService
             fxbg.DBDataName = dBDataName;
             foreach (var item in fxbgfiles)
             {
-                var dqdm = new FileInfo(item);
+                var fileInfo = new FileInfo(item);
                 ModelfxbgInfo model = new ModelfxbgInfo();
-                model.DQDM = dqdm.Name.Split('_')[0];
-                model.FileFormat = dqdm.Extension;
-                model.FileSize = (int)dqdm.Length;
+                model.DQDM = fileInfo.Name.Split('_')[0];
+                model.FileFormat = fileInfo.Extension;
+                model.FileSize = (int)fileInfo.Length;
                 model.InputTime = DateTime.Now;
-                model.FileName = dqdm.Name.Replace(model.DQDM + "_", "").Replace("_FXBG", "");
+                model.FileName = fileInfo.Name.Replace(model.DQDM + "_", "").Replace("_FXBG", "");
                 model.FileContent = File.ReadAllBytes(item);
                 try
                 {
