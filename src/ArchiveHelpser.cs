@@ -248,16 +248,16 @@ namespace Beldevo.Year_2020_Rep.DataTransService
         //检测学校有没有完整的数据
         public static bool SchoolHasAllData(string XXDM)
         {
-            var schoolDal = DALResolver.Instance.Resolve<IDALsjcs>();
-           bool r= schoolDal.SchoolHasAllData(XXDM);
+            var sjcsDal = DALResolver.Instance.Resolve<IDALsjcs>();
+           bool r= sjcsDal.SchoolHasAllData(XXDM);
             return r;
         }
 
         //检测区域有没有完整的数据
         public static bool RegionHasAllData(string DQDM)
         {
-            var regionDal = DALResolver.Instance.Resolve<IDALsjcs>();
-            bool r = regionDal.RegionHasAllData(DQDM);
+            var sjcsDal = DALResolver.Instance.Resolve<IDALsjcs>();
+            bool r = sjcsDal.RegionHasAllData(DQDM);
             return r;
         }
         //检测是否有自定义校验

@@ -59,7 +59,7 @@ namespace Beldevo.Year_2020_Rep.DataTransService
                         level = region.levelNum;
                     }
 
-                    DataTable dt = IDALRegion.SelectAllList(DQDM, (int)region.levelNum, level);
+                    DataTable dt = IDALRegion.SelectAllList(DQDM, region.levelNum, level);
                     if (dt.Rows.Count == 0)
                     {
                         SaveDQDMData(IDALsjcs, region.DQDM, region.levelNum);
@@ -67,7 +67,6 @@ namespace Beldevo.Year_2020_Rep.DataTransService
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
                         string dqdm = dt.Rows[i]["DQDM"].ToString();
-                        string fsb = dt.Rows[i]["levelNum"].ToString();
                         int levelNum = dt.Achieve<int>(i, "levelNum");
                         //2019年因65下没有6553不再统计，但编办为了查询方便仍旧统一在6553下录入
                         if (DQDM != "65" || dqdm != "6553" || CommenTableName.Is65has6553)

@@ -142,13 +142,13 @@ namespace Beldevo.Year_2020_Rep.DataTransService
                 temp_err = string.Format("找不到学校信息，无法接收数据包！");
             else
             {
-                long zipDqVer = -1;
-                if (!long.TryParse(zipModel.XXDMVer, out zipDqVer)) zipDqVer = -1;
-                if (zipDqVer == -1)
+                long zipXxVer = -1;
+                if (!long.TryParse(zipModel.XXDMVer, out zipXxVer)) zipXxVer = -1;
+                if (zipXxVer == -1)
                     temp_err = "接收文件中找不到该学校代码版本";
-                else if (zipDqVer > modelSchool.Ver)
+                else if (zipXxVer > modelSchool.Ver)
                     temp_err = string.Format("请更新版本低的代码（接收文件中学校代码版本{0}高于本地学校代码版本{1}）", zipModel.XXDMVer, modelSchool.Ver);
-                else if (zipDqVer < modelSchool.Ver)
+                else if (zipXxVer < modelSchool.Ver)
                     temp_err = string.Format("请更新版本低的代码（接收文件中学校代码版本{0}低于本地学校代码版本{1}）", zipModel.XXDMVer, modelSchool.Ver);
                
             }
